@@ -1,0 +1,34 @@
+using System;
+using System.Runtime.InteropServices;
+using IBM.Data.Tools.Utilities.Common;
+using IBM.Data.DB2;
+using IBM.Data.Tools.db2vutlx;
+
+namespace IBM.Data.Tools.db2vc2cs
+{
+    [ClassInterface(ClassInterfaceType.None)]
+    [Guid("e1ca723e-42c1-4c35-bc72-3e969ccb6c0b")]
+    public class ServerCatalogAccessor : IServerCatalogAccessor
+    {
+        // returns catalog instance.
+        [return: MarshalAs(UnmanagedType.Interface)]
+        public ICatalog getCatalogInstance()
+        {
+            return ServerCatalogHelper.GetCatalog();
+        }
+
+        internal static string DecodeString(string value, int argPosition)
+        {
+            char[] array = value.ToCharArray();
+            int key = 1212283080 + argPosition;
+            for (int i = 0; i < array.Length; i++)
+            {
+                char c = array[i];
+                byte low = (byte)((c & 0xFF) ^ key++);
+                byte high = (byte)((c >> 8) ^ key++);
+                array[i] = (char)((low << 8) | high);
+            }
+            return string.Intern(new string(array));
+        }
+    }
+}
