@@ -564,7 +564,7 @@ namespace IBM.Data.Tools.db2vc2cs
         public void ConvertConnectionXML(String oldIdentifier, String newIdentifier, String connectionString, out String connString)
         {
             s_convertConnectionTrace.a(ServerCatalogAccessor.b("ClassName", 13), s_traceLevel, 1, s_traceComponent, 180);
-            String s = connectionString.Replace(ServerCatalogAccessor.b("OldIdentifier", 13), ServerCatalogAccessor.b("NewIdentifier", 13));
+            String s = connectionString.Replace(oldIdentifier, newIdentifier);
             connString = s;
             s_convertConnectionTrace.a(180, 0);
         }

@@ -23,7 +23,7 @@ namespace IBM.Data.Tools.db2vc2cs
     [Guid("77d222a3-2552-496e-bdab-f80588a8d19d")]
     public class NewScriptWizard : IDTWizard
     {
-        void IDTWizard.Execute(object Application, int hwndOwner, ref object[] ContextParams, ref object[] CustomParams, ref wizardResult retval)
+        void IDTWizard.Execute(object Application, IntPtr hwndOwner, ref object[] ContextParams, ref object[] CustomParams, ref wizardResult retval)
         {
             DTE dte = Application as DTE;
 

@@ -10,11 +10,14 @@ namespace IBM.Data.Tools.db2vc2cs
     [Guid("e1ca723e-42c1-4c35-bc72-3e969ccb6c0b")]
     public class ServerCatalogAccessor : IServerCatalogAccessor
     {
+        internal static readonly string SOURCE = DecodeString(string.Empty, 5);
+        internal static readonly string TRACE_OBJ_NAME = DecodeString(string.Empty, 6);
+
         // returns catalog instance.
         [return: MarshalAs(UnmanagedType.Interface)]
         public ICatalog getCatalogInstance()
         {
-            return ServerCatalogHelper.GetCatalog();
+            return ServerCatalogHelper.getInstance();
         }
 
         internal static string DecodeString(string value, int argPosition)
@@ -29,6 +32,23 @@ namespace IBM.Data.Tools.db2vc2cs
                 array[i] = (char)((low << 8) | high);
             }
             return string.Intern(new string(array));
+        }
+
+        internal static string b(string value, int argPosition)
+        {
+            return DecodeString(value, argPosition);
+        }
+
+        // folder of this assembly.
+        internal static string GetBaseDir()
+        {
+            return System.IO.Path.GetDirectoryName(typeof(ServerCatalogAccessor).Assembly.Location);
+        }
+
+        // path of a message catalog file in the folder of this assembly.
+        internal static string MakeMessageCatalogPath(string file)
+        {
+            return System.IO.Path.Combine(GetBaseDir(), file);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 
 using IBM.Data.Tools.db2vutlx;
-using IBM.Data.Tools.db2vutlx.d;
 using IBM.Data.Tools.db2vwiz.udf.gui;
 using IBM.Data.Tools.db2vc2cs.UDF;
 
