@@ -73,7 +73,7 @@ namespace IBM.Data.Tools.db2vwiz
             ComboBox combo = m_fields[index] as ComboBox;
             if (combo != null)
             {
-                combo.SelectedIndex = combo.Items.IndexOf(value);
+                combo.SelectedIndex = combo.FindStringExact(value);
             }
             else
             {
