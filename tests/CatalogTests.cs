@@ -8,7 +8,7 @@ public class CatalogTests : ICatalogListener
 
     public CatalogTests() { TestEnv.Init(); }
 
-    public void catalogChanged(string catalog) { changes.Add(catalog); }
+    void ICatalogListener.catalogChanged(string catalog) { changes.Add(catalog); }
 
     [Fact]
     public void CatalogIsTheModelAndChangesGoToListeners()

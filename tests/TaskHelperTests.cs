@@ -12,9 +12,9 @@ public class TaskHelperTests : ITaskExecutionListener
 
     public TaskHelperTests() { TestEnv.Init(); }
 
-    public void taskMessageAdded(string guid, string message) { lock (calls) calls.Add(guid + " " + message); }
+    void ITaskExecutionListener.taskMessageAdded(string guid, string message) { lock (calls) calls.Add(guid + " " + message); }
 
-    public void taskCompleted(string guid, int code) { lock (calls) calls.Add(guid + " done " + code); completed.Set(); }
+    void ITaskExecutionListener.taskCompleted(string guid, int code) { lock (calls) calls.Add(guid + " done " + code); completed.Set(); }
 
     [Fact]
     public void GetConnXMLReturnsTheConnectionOrNothing()
