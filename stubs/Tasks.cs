@@ -60,7 +60,6 @@ namespace IBM.Data.Tools.Task.Common
         private readonly string m_terminator;
         private readonly TaskRequestorBase m_requestor;
         private readonly TaskManager m_manager;
-        private string m_title;
 
         public TaskExecuteScript(VSConnection connection, string script, string terminator,
             TaskRequestorBase requestor, TaskManager manager)
@@ -74,7 +73,8 @@ namespace IBM.Data.Tools.Task.Common
 
         public VSConnection VsConnInst { get; private set; }
 
-        public void SetTaskTitle(string title) { m_title = title; }
+        /// <summary>The title the IDE's task list shows; nothing shows it here.</summary>
+        public void SetTaskTitle(string title) { }
 
         public void RunAsync()
         {
