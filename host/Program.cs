@@ -67,8 +67,27 @@ namespace Host
             object target = method.IsStatic ? null : Instance(type);
 
             ParameterInfo[] parameters = method.GetParameters();
-            object[] values = type == typeof(NewScriptWizard) ? WizardArguments(args) : new object[parameters.Length];
-            for (int n = 0; n < parameters.Length && type != typeof(NewScriptWizard); n++)
+            object[] values = type == typeof(NewScriptWizard) ? WizardArguments(args) : Arguments(parameters, args);
+
+            object result = method.Invoke(target, values);
+            if (method.ReturnType != typeof(void))
+            {
+                Print("result", result);
+            }
+            for (int n = 0; n < parameters.Length; n++)
+            {
+                if (parameters[n].ParameterType.IsByRef || values[n] is StringWriter)
+                {
+                    Print(parameters[n].Name, values[n]);
+                }
+            }
+        }
+
+        /// <summary>The values for the parameters: listeners, the IDE, a StringWriter, else the next arguments converted.</summary>
+        static object[] Arguments(ParameterInfo[] parameters, List<string> args)
+        {
+            object[] values = new object[parameters.Length];
+            for (int n = 0; n < parameters.Length; n++)
             {
                 Type p = parameters[n].ParameterType.IsByRef ? parameters[n].ParameterType.GetElementType() : parameters[n].ParameterType;
                 if (parameters[n].IsOut)
@@ -87,19 +106,7 @@ namespace Host
                 else
                     values[n] = p == typeof(string) ? "" : Activator.CreateInstance(p);
             }
-
-            object result = method.Invoke(target, values);
-            if (method.ReturnType != typeof(void))
-            {
-                Print("result", result);
-            }
-            for (int n = 0; n < parameters.Length; n++)
-            {
-                if (parameters[n].ParameterType.IsByRef || values[n] is StringWriter)
-                {
-                    Print(parameters[n].Name, values[n]);
-                }
-            }
+            return values;
         }
 
         static object Instance(Type type)
