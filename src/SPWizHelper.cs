@@ -95,8 +95,8 @@ namespace IBM.Data.Tools.db2vc2cs
  
             // Instantiate the dialog box  
             SPWizDocument dlg = new SPWizDocument(
-                language,
                 null,
+                language,
                 null,
                 true);
 

@@ -54,9 +54,9 @@ public class WizardTests
         ISPWizHelper wiz = new SPWizHelper();
         string cs, vb; int ret;
         TestEnv.Answer(true, "GETX", null, "IN A INTEGER, OUT B VARCHAR(10)", "SET B = 'x';");
-        wiz.RunWizard2("S", out cs, out vb, out ret);
+        wiz.RunWizard2("CSharp", out cs, out vb, out ret);
         Assert.Equal(0, ret);
-        Assert.Contains("CALL S.GETX(?, ?)", cs);
+        Assert.Contains("CALL GETX(?, ?)", cs);
         Assert.Contains("B.Direction = ParameterDirection.Output;", cs);
         Assert.Contains("Dim A As DbParameter = command.CreateParameter()", vb);
 
