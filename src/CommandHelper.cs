@@ -73,7 +73,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 Process toolProcess = Process.Start(startInfo);
                 s_launchTrace.c(0, ServerCatalogAccessor.b("IDS_ToolLaunchDone", 13));
-                toolProcess.WaitForExit();
+                toolProcess.Dispose();
             }
             catch (Exception e1)
             {
@@ -115,9 +115,8 @@ namespace IBM.Data.Tools.db2vc2cs
             }
             finally
             {
-                s_controlCenterTrace.a(20, 0);
+                s_controlCenterTrace.a(30, 0);
             }
-            s_controlCenterTrace.a(30, 0);
         }
 
         /// <summary>
@@ -315,7 +314,7 @@ namespace IBM.Data.Tools.db2vc2cs
             startInfo.CreateNoWindow = true;
             startInfo.WorkingDirectory = installAttributes[ServerCatalogAccessor.b("DecNumSep2", 0)].Value.ToString();
             startInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            Process.Start(startInfo);
+            Process.Start(startInfo).Dispose();
         }
 
         /// <summary>
@@ -548,12 +547,15 @@ namespace IBM.Data.Tools.db2vc2cs
             d.ShowEffects = false;
             d.ShowHelp = false;
             d.AllowScriptChange = false;
-            d.Font = new Font(inFontName, inEmSize, GraphicsUnit.Point);
+            Font inFont = new Font(inFontName, inEmSize, GraphicsUnit.Point);
+            d.Font = inFont;
             if (d.ShowDialog() != DialogResult.Cancel)
             {
                 resFontName = d.Font.Name;
                 resEmSize = d.Font.SizeInPoints;
             }
+            inFont.Dispose();
+            d.Dispose();
             s_chooseFontTrace.a(170, 0);
         }
 
@@ -650,6 +652,7 @@ namespace IBM.Data.Tools.db2vc2cs
             ParamValueInputDialog inputDialog = new ParamValueInputDialog(sortedParams);
 
             DialogResult dialogResult = inputDialog.ShowDialog();
+            inputDialog.Dispose();
             if (dialogResult == DialogResult.Cancel)
             {
                 retn = 1;
@@ -888,6 +891,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 {
                     Console.WriteLine(e1.Message);
                     Console.WriteLine(e1.StackTrace);
+                    result = false;
                 }
             }
             finally

@@ -117,6 +117,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 scriptText = dlg.GetScriptText();
                 nResult = 0;
             }
+            dlg.Dispose();
 
             // inhibit insignificant messages.
             myTrace.traceOff(traceID, 0);
@@ -184,6 +185,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 scriptText = dlg.GetScriptText();
                 nResult = 0;
             }
+            dlg.Dispose();
 
             // inhibit insignificant messages.
             myTrace.traceOff(traceID, 0);

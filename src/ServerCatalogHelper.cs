@@ -103,7 +103,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
             string catalog = decode(model.DomInstance.OuterXml);
 
-            getCatalogTrace.traceOff(10, 0);
+            getCatalogTrace.traceOff(traceID, 0);
             return catalog;
         }
 

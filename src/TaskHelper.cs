@@ -102,7 +102,7 @@ namespace IBM.Data.Tools.db2vc2cs
             Int32 mid = 1;
             m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 20);
 
-            A_0 = legacyListener.GetCompletionCode();
+            A_0 = legacyListener != null ? legacyListener.GetCompletionCode() : 0;
 
             m_trace.a(20, 0);
             return true; 
@@ -138,7 +138,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
             m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 30);
 
-            A_0 = legacyListener.GetOutputMessages();
+            A_0 = legacyListener != null ? legacyListener.GetOutputMessages() : "";
 
             m_trace.a(30, 0);
             return true;
@@ -296,6 +296,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
                 A_5 = (int)scriptListener.GetCompletionCode();
                 A_6 = scriptListener.GetOutputMessages();
+                waitHandle.Close();
             }
             catch (Exception e)
             {

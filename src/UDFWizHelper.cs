@@ -105,6 +105,8 @@ namespace IBM.Data.Tools.db2vc2cs
       if (wizard.DisplayWizard() == System.Windows.Forms.DialogResult.Cancel)
       {
         // User hit Cancel button.  Do not display wizard again.
+        wizard.Dispose();
+        wizard = null;
         ret = 0;
         if (Trace.LOGLEVEL >= Trace.Level.Function)
         {

@@ -125,7 +125,7 @@ public class CommandHelperTests
         Assert.Null(CommandHelper.ReadFileContents(Path.Combine(TestEnv.Dir, "missing")));
         Assert.False(CommandHelper.CopyFileToWriter(null, writer));
         Assert.False(CommandHelper.CopyFileToWriter("", writer));
-        Assert.True(CommandHelper.CopyFileToWriter(Path.Combine(TestEnv.Dir, "missing"), writer));
+        Assert.False(CommandHelper.CopyFileToWriter(Path.Combine(TestEnv.Dir, "missing"), writer));
         Assert.Equal("", writer.ToString());
     }
 

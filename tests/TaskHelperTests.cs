@@ -67,6 +67,17 @@ public class TaskHelperTests : ITaskExecutionListener
     }
 
     [Fact]
+    public void ResultsBeforeAnyInstallAreEmpty()
+    {
+        ITaskHelper3 helper = new TaskHelper();
+        int code; string messages;
+        Assert.True(helper.GetCompletionCode(out code));
+        Assert.Equal(0, code);
+        Assert.True(helper.GetOutputMessages(out messages));
+        Assert.Equal("", messages);
+    }
+
+    [Fact]
     public void InstallCLRAssemblyCopiesTheFile()
     {
         ITaskHelper3 helper = new TaskHelper();
