@@ -48,22 +48,22 @@ namespace IBM.Data.Tools.db2vc2cs
         static private db2u.d s_cacheSaveTrace = new db2u.d();
         static private db2u.d s_readFileTrace = new db2u.d();
         static private db2u.d s_copyFileTrace = new db2u.d();
-        static private String s_traceComponent = ServerCatalogAccessor.b("ComponentName", 0);
+        static private String s_traceComponent = ServerCatalogAccessor.DecodeString("ComponentName", 0);
         static private db2u.d.a s_traceLevel = db2u.d.a.IFDEBUG;
 #pragma warning restore 1591
 
         // Helper method to launch executable files in DB2 path
         void LaunchDB2Tool(string toolName, string arguments)
         {
-            s_launchTrace.a(ServerCatalogAccessor.b("ClassName", 13), s_traceLevel, 1, s_traceComponent, 0);
+            s_launchTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 13), s_traceLevel, 1, s_traceComponent, 0);
             try
             {
                 // Prepare the process to run
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 String db2Path = CommandHelper.GetDB2Path();
-                String toolDirectory = System.IO.Path.Combine(db2Path, ServerCatalogAccessor.b("BF", 13));
+                String toolDirectory = System.IO.Path.Combine(db2Path, ServerCatalogAccessor.DecodeString("BF", 13));
                 String toolPath = System.IO.Path.Combine(toolDirectory, toolName);
-                s_launchTrace.c(0, ServerCatalogAccessor.b("IDS_StartingTool", 13) + toolPath + ServerCatalogAccessor.b("Space", 13) + arguments);
+                s_launchTrace.c(0, ServerCatalogAccessor.DecodeString("IDS_StartingTool", 13) + toolPath + ServerCatalogAccessor.DecodeString("Space", 13) + arguments);
                 startInfo.UseShellExecute = true;
                 startInfo.ErrorDialog = false;
                 startInfo.FileName = toolPath;
@@ -72,12 +72,12 @@ namespace IBM.Data.Tools.db2vc2cs
                 startInfo.WorkingDirectory = toolDirectory;
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 Process toolProcess = Process.Start(startInfo);
-                s_launchTrace.c(0, ServerCatalogAccessor.b("IDS_ToolLaunchDone", 13));
+                s_launchTrace.c(0, ServerCatalogAccessor.DecodeString("IDS_ToolLaunchDone", 13));
                 toolProcess.Dispose();
             }
             catch (Exception e1)
             {
-                s_launchTrace.a(0, e1.ToString() + ServerCatalogAccessor.b("Space", 13) + e1.StackTrace, 0);
+                s_launchTrace.a(0, e1.ToString() + ServerCatalogAccessor.DecodeString("Space", 13) + e1.StackTrace, 0);
                 System.Exception e2 = e1;
                 throw e2;
             }
@@ -92,10 +92,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowDevCenter()
         {
-            s_devCenterTrace.a(ServerCatalogAccessor.b("ClassName", 17), s_traceLevel, 1, s_traceComponent, 20);
+            s_devCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 17), s_traceLevel, 1, s_traceComponent, 20);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("BC", 17), ServerCatalogAccessor.b("Eg", 17));
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("BC", 17), ServerCatalogAccessor.DecodeString("Eg", 17));
             }
             finally
             {
@@ -108,10 +108,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowControlCenter()
         {
-            s_controlCenterTrace.a(ServerCatalogAccessor.b("ClassName", 16), s_traceLevel, 1, s_traceComponent, 30);
+            s_controlCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 16), s_traceLevel, 1, s_traceComponent, 30);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("jCC", 16), "");
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("jCC", 16), "");
             }
             finally
             {
@@ -124,10 +124,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowReplicationCenter()
         {
-            s_replicationCenterTrace.a(ServerCatalogAccessor.b("ClassName", 3), s_traceLevel, 1, s_traceComponent, 40);
+            s_replicationCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 3), s_traceLevel, 1, s_traceComponent, 40);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("BD", 3), "");
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("BD", 3), "");
             }
             finally
             {
@@ -140,10 +140,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowCommandCenter()
         {
-            s_commandCenterTrace.a(ServerCatalogAccessor.b("ClassName", 19), s_traceLevel, 1, s_traceComponent, 50);
+            s_commandCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 19), s_traceLevel, 1, s_traceComponent, 50);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("BA", 19), "");
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("BA", 19), "");
             }
             finally
             {
@@ -156,10 +156,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowTaskCenter()
         {
-            s_taskCenterTrace.a(ServerCatalogAccessor.b("ClassName", 1), s_traceLevel, 1, s_traceComponent, 50);
+            s_taskCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 1), s_traceLevel, 1, s_traceComponent, 50);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("BB", 1), "");
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("BB", 1), "");
             }
             finally
             {
@@ -172,10 +172,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowHealthCenter()
         {
-            s_healthCenterTrace.a(ServerCatalogAccessor.b("ClassName", 3), s_traceLevel, 1, s_traceComponent, 50);
+            s_healthCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 3), s_traceLevel, 1, s_traceComponent, 50);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("BE", 3), "");
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("BE", 3), "");
             }
             finally
             {
@@ -188,10 +188,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowJournalCenter()
         {
-            s_journalCenterTrace.a(ServerCatalogAccessor.b("ClassName", 14), s_traceLevel, 1, s_traceComponent, 80);
+            s_journalCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 14), s_traceLevel, 1, s_traceComponent, 80);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("BF", 14), "");
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("BF", 14), "");
             }
             finally
             {
@@ -204,10 +204,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowInfoCenter()
         {
-            s_infoCenterTrace.a(ServerCatalogAccessor.b("ClassName", 9), s_traceLevel, 1, s_traceComponent, 90);
+            s_infoCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 9), s_traceLevel, 1, s_traceComponent, 90);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("BH", 9), "");
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("BH", 9), "");
             }
             finally
             {
@@ -220,10 +220,10 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowLicenseCenter()
         {
-            s_infoCenterTrace.a(ServerCatalogAccessor.b("ClassName", 15), s_traceLevel, 1, s_traceComponent, 90);
+            s_infoCenterTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 15), s_traceLevel, 1, s_traceComponent, 90);
             try
             {
-                this.LaunchDB2Tool(ServerCatalogAccessor.b("BG", 15), "");
+                this.LaunchDB2Tool(ServerCatalogAccessor.DecodeString("BG", 15), "");
             }
             finally
             {
@@ -236,14 +236,14 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowODS()
         {
-            String toolNode = ServerCatalogAccessor.b("ClassName", 14);
+            String toolNode = ServerCatalogAccessor.DecodeString("ClassName", 14);
             if (this.IsCommandCenterDefined())
             {
-                LaunchOptimTool(toolNode, ServerCatalogAccessor.b("FileEmpty", 14));
+                LaunchOptimTool(toolNode, ServerCatalogAccessor.DecodeString("FileEmpty", 14));
             }
             else
             {
-                LaunchOptimTool(toolNode, ServerCatalogAccessor.b("FileEmpty", 14));
+                LaunchOptimTool(toolNode, ServerCatalogAccessor.DecodeString("FileEmpty", 14));
             }
         }
 
@@ -252,14 +252,14 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowODA()
         {
-            String toolNode = ServerCatalogAccessor.b("ClassName", 8);
+            String toolNode = ServerCatalogAccessor.DecodeString("ClassName", 8);
             if (this.IsCommandCenterDefined())
             {
-                LaunchOptimTool(toolNode, ServerCatalogAccessor.b("FileEmpty", 8));
+                LaunchOptimTool(toolNode, ServerCatalogAccessor.DecodeString("FileEmpty", 8));
             }
             else
             {
-                LaunchOptimTool(toolNode, ServerCatalogAccessor.b("FileEmpty", 8));
+                LaunchOptimTool(toolNode, ServerCatalogAccessor.DecodeString("FileEmpty", 8));
             }
         }
 
@@ -268,7 +268,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowIDA()
         {
-            LaunchOptimTool(ServerCatalogAccessor.b("ClassName", 16), ServerCatalogAccessor.b("FileEmpty", 16));
+            LaunchOptimTool(ServerCatalogAccessor.DecodeString("ClassName", 16), ServerCatalogAccessor.DecodeString("FileEmpty", 16));
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void ShowQueryTuner()
         {
-            LaunchOptimTool(ServerCatalogAccessor.b("ClassName", 14), ServerCatalogAccessor.b("FileEmpty", 14));
+            LaunchOptimTool(ServerCatalogAccessor.DecodeString("ClassName", 14), ServerCatalogAccessor.DecodeString("FileEmpty", 14));
         }
 
         /// <summary>
@@ -304,15 +304,15 @@ namespace IBM.Data.Tools.db2vc2cs
             }
 
             XmlAttributeCollection installAttributes;
-            installAttributes = toolNode.SelectSingleNode(ServerCatalogAccessor.b("DecNumSep1", 0)).Attributes;
-            String executable = installAttributes[ServerCatalogAccessor.b("DecNumSep2", 0)].Value.ToString() + ServerCatalogAccessor.b("BT", 0);
+            installAttributes = toolNode.SelectSingleNode(ServerCatalogAccessor.DecodeString("DecNumSep1", 0)).Attributes;
+            String executable = installAttributes[ServerCatalogAccessor.DecodeString("DecNumSep2", 0)].Value.ToString() + ServerCatalogAccessor.DecodeString("BT", 0);
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.UseShellExecute = false;
             startInfo.ErrorDialog = false;
             startInfo.FileName = executable;
             startInfo.Arguments = optimtoolargs;
             startInfo.CreateNoWindow = true;
-            startInfo.WorkingDirectory = installAttributes[ServerCatalogAccessor.b("DecNumSep2", 0)].Value.ToString();
+            startInfo.WorkingDirectory = installAttributes[ServerCatalogAccessor.DecodeString("DecNumSep2", 0)].Value.ToString();
             startInfo.WindowStyle = ProcessWindowStyle.Hidden;
             Process.Start(startInfo).Dispose();
         }
@@ -328,21 +328,21 @@ namespace IBM.Data.Tools.db2vc2cs
             XmlDocument configDoc;
             String configFile;
             String toolNodePath = "";
-            if (optimtool == ServerCatalogAccessor.b("Node4", 0))
+            if (optimtool == ServerCatalogAccessor.DecodeString("Node4", 0))
             {
-                toolNodePath = ServerCatalogAccessor.b("HealthCenter_Node", 0);
+                toolNodePath = ServerCatalogAccessor.DecodeString("HealthCenter_Node", 0);
             }
-            else if (optimtool == ServerCatalogAccessor.b("OIA", 0))
+            else if (optimtool == ServerCatalogAccessor.DecodeString("OIA", 0))
             {
-                toolNodePath = ServerCatalogAccessor.b("OIA_Node", 0);
+                toolNodePath = ServerCatalogAccessor.DecodeString("OIA_Node", 0);
             }
-            else if (optimtool == ServerCatalogAccessor.b("Replic", 0))
+            else if (optimtool == ServerCatalogAccessor.DecodeString("Replic", 0))
             {
-                toolNodePath = ServerCatalogAccessor.b("Repl_Node", 0);
+                toolNodePath = ServerCatalogAccessor.DecodeString("Repl_Node", 0);
             }
-            else if (optimtool == ServerCatalogAccessor.b("Console", 0))
+            else if (optimtool == ServerCatalogAccessor.DecodeString("Console", 0))
             {
-                toolNodePath = ServerCatalogAccessor.b("Node5", 0);
+                toolNodePath = ServerCatalogAccessor.DecodeString("Node5", 0);
             }
 
             configDoc = new XmlDocument();
@@ -360,9 +360,9 @@ namespace IBM.Data.Tools.db2vc2cs
                 return true;
             }
 
-            if (optimtool == ServerCatalogAccessor.b("NodeDC", 0) || optimtool == ServerCatalogAccessor.b("Pattern", 0))
+            if (optimtool == ServerCatalogAccessor.DecodeString("NodeDC", 0) || optimtool == ServerCatalogAccessor.DecodeString("Pattern", 0))
             {
-                toolNode = configDoc.SelectSingleNode(ServerCatalogAccessor.b("DevCenter_Node", 0));
+                toolNode = configDoc.SelectSingleNode(ServerCatalogAccessor.DecodeString("DevCenter_Node", 0));
                 if (toolNode == null)
                 {
                     return false;
@@ -392,7 +392,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
             configDoc.Load(configFile);
 
-            commandCenterNode = configDoc.SelectSingleNode(ServerCatalogAccessor.b("CommandCenter_Node", 17));
+            commandCenterNode = configDoc.SelectSingleNode(ServerCatalogAccessor.DecodeString("CommandCenter_Node", 17));
             if (commandCenterNode == null)
             {
                 return false;
@@ -405,32 +405,32 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public static String GetOptimConfigFile()
         {
-            String envVariable = ServerCatalogAccessor.b("ODSOE7Envvar", 16);
+            String envVariable = ServerCatalogAccessor.DecodeString("ODSOE7Envvar", 16);
             String configFile = System.String.Empty;
-            if (System.IO.File.Exists(System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.b("OS_FileName", 16)))
+            if (System.IO.File.Exists(System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.DecodeString("OS_FileName", 16)))
             {
-                configFile = System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.b("ODS_FileName", 16);
+                configFile = System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.DecodeString("ODS_FileName", 16);
                 return configFile;
             }
 
-            envVariable = ServerCatalogAccessor.b("OE6Envvar", 16);
-            if (System.IO.File.Exists(System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.b("OS_FileName", 16)))
+            envVariable = ServerCatalogAccessor.DecodeString("OE6Envvar", 16);
+            if (System.IO.File.Exists(System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.DecodeString("OS_FileName", 16)))
             {
-                configFile = System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.b("ODS_FileName", 16);
+                configFile = System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.DecodeString("ODS_FileName", 16);
                 return configFile;
             }
 
-            envVariable = ServerCatalogAccessor.b("OE5Envvar", 16);
-            if (System.IO.File.Exists(System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.b("OS_FileName", 16)))
+            envVariable = ServerCatalogAccessor.DecodeString("OE5Envvar", 16);
+            if (System.IO.File.Exists(System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.DecodeString("OS_FileName", 16)))
             {
-                configFile = System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.b("ODS_FileName", 16);
+                configFile = System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.DecodeString("ODS_FileName", 16);
                 return configFile;
             }
 
-            envVariable = ServerCatalogAccessor.b("GridEnv5", 16);
-            if (System.IO.File.Exists(System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.b("OS_FileName", 16)))
+            envVariable = ServerCatalogAccessor.DecodeString("GridEnv5", 16);
+            if (System.IO.File.Exists(System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.DecodeString("OS_FileName", 16)))
             {
-                configFile = System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.b("ODS_FileName", 16);
+                configFile = System.Environment.GetEnvironmentVariable(envVariable) + ServerCatalogAccessor.DecodeString("ODS_FileName", 16);
                 return configFile;
             }
             return configFile;
@@ -443,7 +443,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void SelectConnection(String connlist, out String Result)
         {
-            s_selectConnectionTrace.a(ServerCatalogAccessor.b("ClassName", 1), s_traceLevel, 1, s_traceComponent, 100);
+            s_selectConnectionTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 1), s_traceLevel, 1, s_traceComponent, 100);
             Result = "";
             using (DB2ConnSelectionForm form = new DB2ConnSelectionForm())
             {
@@ -469,7 +469,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// </summary>
         public void CollectGarbage()
         {
-            s_collectGarbageTrace.a(ServerCatalogAccessor.b("ClassName", 0), s_traceLevel, 1, s_traceComponent, 110);
+            s_collectGarbageTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 0), s_traceLevel, 1, s_traceComponent, 110);
             System.GC.Collect();
             s_collectGarbageTrace.a(110, 0);
         }
@@ -480,7 +480,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void GetOptionsFileName(out String Result)
         {
-            s_optionsFileNameTrace.a(ServerCatalogAccessor.b("ClassName", 5), s_traceLevel, 1, s_traceComponent, 120);
+            s_optionsFileNameTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 5), s_traceLevel, 1, s_traceComponent, 120);
             Result = IBM.Data.Tools.db2vcxml.FileUtil.getDefaultUserSettingsFile();
             s_optionsFileNameTrace.a(120, 0);
         }
@@ -491,7 +491,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void GetOptionsFileXML(out String Result)
         {
-            s_getOptionsXmlTrace.a(ServerCatalogAccessor.b("ClassName", 7), s_traceLevel, 1, s_traceComponent, 130);
+            s_getOptionsXmlTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 7), s_traceLevel, 1, s_traceComponent, 130);
             Result = IBM.Data.Tools.db2vcxml.al.a();
             s_getOptionsXmlTrace.a(130, 0);
 
@@ -503,7 +503,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void SetOptionsFileXML(String inValue)
         {
-            s_setOptionsXmlTrace.a(ServerCatalogAccessor.b("ClassName", 17), s_traceLevel, 1, s_traceComponent, 140);
+            s_setOptionsXmlTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 17), s_traceLevel, 1, s_traceComponent, 140);
             IBM.Data.Tools.db2vcxml.al.a(inValue);
             IBM.Data.Tools.db2vcxml.al.b();
             s_setOptionsXmlTrace.a(140, 0);
@@ -525,7 +525,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void GetXMLEncoding(out String Result)
         {
-            s_xmlEncodingTrace.a(ServerCatalogAccessor.b("ClassName", 19), s_traceLevel, 1, s_traceComponent, 160);
+            s_xmlEncodingTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 19), s_traceLevel, 1, s_traceComponent, 160);
             Result = IBM.Data.Tools.db2vutlx.a.a();
             s_xmlEncodingTrace.a(160, 0);
         }
@@ -538,7 +538,7 @@ namespace IBM.Data.Tools.db2vc2cs
         public void MyChooseFont(string inFontName, float inEmSize, out String resFontName, out float resEmSize)
         {
             FontDialog d;
-            s_chooseFontTrace.a(ServerCatalogAccessor.b("ClassName", 2), s_traceLevel, 1, s_traceComponent, 170);
+            s_chooseFontTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 2), s_traceLevel, 1, s_traceComponent, 170);
             resFontName = "";
             resEmSize = 0;
             d = new FontDialog();
@@ -565,7 +565,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void ConvertConnectionXML(String oldIdentifier, String newIdentifier, String connectionString, out String connString)
         {
-            s_convertConnectionTrace.a(ServerCatalogAccessor.b("ClassName", 13), s_traceLevel, 1, s_traceComponent, 180);
+            s_convertConnectionTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 13), s_traceLevel, 1, s_traceComponent, 180);
             String s = connectionString.Replace(oldIdentifier, newIdentifier);
             connString = s;
             s_convertConnectionTrace.a(180, 0);
@@ -578,7 +578,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void GetModelXML(String connectionString, out String modelXML)
         {
-            s_modelXmlTrace.a(ServerCatalogAccessor.b("ClassName", 16), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
+            s_modelXmlTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 16), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
             modelXML = System.String.Empty;
             IBM.Data.Tools.db2vmdlx.d modelhelper = IBM.Data.Tools.db2vmdlx.d.a(null);
             if (modelhelper != null)
@@ -607,17 +607,17 @@ namespace IBM.Data.Tools.db2vc2cs
             retn = 0;
             XmlDocument xdoc = new XmlDocument();
             xdoc.LoadXml(paramXML);
-            XmlNode node = xdoc.SelectSingleNode(ServerCatalogAccessor.b("ParameterNodeString", 18));
+            XmlNode node = xdoc.SelectSingleNode(ServerCatalogAccessor.DecodeString("ParameterNodeString", 18));
             if (node == null)
             {
-                node = xdoc.SelectSingleNode(ServerCatalogAccessor.b("AltParameterNodeString", 18));
+                node = xdoc.SelectSingleNode(ServerCatalogAccessor.DecodeString("AltParameterNodeString", 18));
                 if (node == null)
                 {
                     return;
                 }
             }
 
-            XmlNodeList nodeList = node.SelectNodes(ServerCatalogAccessor.b("ResultNodeString", 18));
+            XmlNodeList nodeList = node.SelectNodes(ServerCatalogAccessor.DecodeString("ResultNodeString", 18));
             if (nodeList == null || nodeList.Count == 0)
             {
                 retn = 2;
@@ -633,8 +633,8 @@ namespace IBM.Data.Tools.db2vc2cs
                 IBM.Data.Tools.db2vcmui.nongui.f param = new IBM.Data.Tools.db2vcmui.nongui.f(paramNode);
                 paramList.Insert(markerIndex, param);
                 String paramMode = param.i();
-                if (paramMode.Equals(IBM.Data.Tools.Utilities.Common.CNLS.loadString(ServerCatalogAccessor.b("Index", 18)))
-                    || paramMode.Equals(IBM.Data.Tools.Utilities.Common.CNLS.loadString(ServerCatalogAccessor.b("IndexAlternate", 18))))
+                if (paramMode.Equals(IBM.Data.Tools.Utilities.Common.CNLS.loadString(ServerCatalogAccessor.DecodeString("Index", 18)))
+                    || paramMode.Equals(IBM.Data.Tools.Utilities.Common.CNLS.loadString(ServerCatalogAccessor.DecodeString("IndexAlternate", 18))))
                 {
                     // Calculate the parameter index
                     param.a(markerIndex);
@@ -681,7 +681,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void FormatModelIdentifier(String objectIdentifier, out String outIdentifier)
         {
-            s_formatIdentifierTrace.a(ServerCatalogAccessor.b("ClassName", 6), s_traceLevel, 1, s_traceComponent, 210);
+            s_formatIdentifierTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 6), s_traceLevel, 1, s_traceComponent, 210);
             outIdentifier = IBM.Data.Tools.db2vcmui.nongui.utilities.a.b(objectIdentifier);
             s_formatIdentifierTrace.a(210, 0);
         }
@@ -693,7 +693,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void ParseUserIdentifier(String objectIdentifier, out String userIdentifier)
         {
-            s_parseIdentifierTrace.a(ServerCatalogAccessor.b("ClassName", 2), s_traceLevel, 1, s_traceComponent, 220);
+            s_parseIdentifierTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 2), s_traceLevel, 1, s_traceComponent, 220);
             userIdentifier = IBM.Data.Tools.db2vcmui.nongui.utilities.a.a(objectIdentifier);
             s_parseIdentifierTrace.a(220, 0);
         }
@@ -705,7 +705,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public void GetQuotedNameForObject(String inName, out String quotedName)
         {
-            s_quotedNameTrace.a(ServerCatalogAccessor.b("ClassName", 9), s_traceLevel, 1, s_traceComponent, 230);
+            s_quotedNameTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 9), s_traceLevel, 1, s_traceComponent, 230);
             quotedName = IBM.Data.Tools.db2vcmui.nongui.utilities.a.h(inName);
             s_quotedNameTrace.a(230, 0);
         }
@@ -717,7 +717,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public bool IsProviderInstalled(String inProvider)
         {
-            s_providerTrace.a(ServerCatalogAccessor.b("ClassName", 5), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
+            s_providerTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 5), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
             System.Data.Common.DbProviderFactory factory = null;
             try
             {
@@ -738,7 +738,7 @@ namespace IBM.Data.Tools.db2vc2cs
         [Obsolete]
         public void ForceCacheSave()
         {
-            s_cacheSaveTrace.a(ServerCatalogAccessor.b("ClassName", 0), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
+            s_cacheSaveTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 0), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
             s_cacheSaveTrace.a(0, 0);
         }
 
@@ -786,7 +786,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public static String GetDB2Path()
         {
-            db2u.b pathTrace = new db2u.b(ServerCatalogAccessor.b("ClassName", 2), db2u.d.a.IFDEBUG, 1, s_traceComponent);
+            db2u.b pathTrace = new db2u.b(ServerCatalogAccessor.DecodeString("ClassName", 2), db2u.d.a.IFDEBUG, 1, s_traceComponent);
             String installPath = null;
 
             try
@@ -812,7 +812,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <param name="filePath"></param>
         public static string ReadFileContents(string filePath)
         {
-            s_readFileTrace.a(ServerCatalogAccessor.b("ClassName", 6), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
+            s_readFileTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 6), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
             String contents = null;
             if (filePath == null || filePath.Trim() == "")
             {
@@ -859,7 +859,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <returns></returns>
         public static bool CopyFileToWriter(string inDumpFilePath, System.IO.StringWriter writer)
         {
-            s_copyFileTrace.a(ServerCatalogAccessor.b("ClassName", 14), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
+            s_copyFileTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 14), db2u.d.a.IFDEBUG, 1, s_traceComponent, 0);
             bool result = true;
             if (inDumpFilePath == null)
             {

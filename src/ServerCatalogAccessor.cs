@@ -34,11 +34,6 @@ namespace IBM.Data.Tools.db2vc2cs
             return string.Intern(new string(array));
         }
 
-        internal static string b(string value, int argPosition)
-        {
-            return DecodeString(value, argPosition);
-        }
-
         // folder of this assembly.
         internal static string GetBaseDir()
         {

@@ -30,7 +30,7 @@ namespace IBM.Data.Tools.db2vc2cs
             {
                 Int32 mid = 3;
                 string connectionInfo;
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 140);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 140);
 
                 new ConnectionServerDataAccess().getConnection(connectionName, out connectionInfo);
                 if (connectionInfo.Length == 0)

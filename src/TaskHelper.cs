@@ -32,7 +32,7 @@ namespace IBM.Data.Tools.db2vc2cs
     public partial class TaskHelper : ITaskHelper3
     {
 
-        static string classname = ServerCatalogAccessor.b("", 16);
+        static string classname = ServerCatalogAccessor.DecodeString("", 16);
 
 
         ITaskExecutionListener taskExt;
@@ -65,7 +65,7 @@ namespace IBM.Data.Tools.db2vc2cs
         public TaskHelper()
         {
             Int32 mid = 1;
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 10);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 10);
 
             Guid = "";
             m_trace.a(10, 0);
@@ -100,7 +100,7 @@ namespace IBM.Data.Tools.db2vc2cs
             
 
             Int32 mid = 1;
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 20);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 20);
 
             A_0 = legacyListener != null ? legacyListener.GetCompletionCode() : 0;
 
@@ -136,7 +136,7 @@ namespace IBM.Data.Tools.db2vc2cs
         {
             Int32 mid = 7;
 
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 30);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 30);
 
             A_0 = legacyListener != null ? legacyListener.GetOutputMessages() : "";
 
@@ -170,7 +170,7 @@ namespace IBM.Data.Tools.db2vc2cs
         {
             Int32 mid = 1;
 
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 40);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 40);
 
             taskExt = A_0;
 
@@ -207,7 +207,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
             Int32 mid = 15;
 
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 50);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 50);
 
             m_trace.a(50, 0);
             return taskExt;
@@ -243,7 +243,7 @@ namespace IBM.Data.Tools.db2vc2cs
             ConnectionServerDataAccess dataAccess;
             Int32 mid = 18;
 
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 70);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 70);
 
             A_1 = "";
             dataAccess = new ConnectionServerDataAccess();
@@ -263,7 +263,7 @@ namespace IBM.Data.Tools.db2vc2cs
             ExecCompletionListener completionListener;
             Int32 mid = 11;
 
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 0);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 0);
             m_trace.c(0, A_1);
 
             try
@@ -278,7 +278,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 completionListener = new ExecCompletionListener(waitHandle);
                 scriptListener.setTaskExecutionListener(completionListener);
 
-                m_trace.c(0, ServerCatalogAccessor.b("", mid));
+                m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
                 scriptTask = dataAccess.createTaskExecuteScript(A_1, A_2, scriptListener, VSServiceProvider.TaskManagerInst, A_0, A_3);
 
                 if (scriptTask == null)
@@ -287,12 +287,12 @@ namespace IBM.Data.Tools.db2vc2cs
                 }
 
                 scriptTask.SetTaskTitle(A_4);
-                m_trace.c(0, ServerCatalogAccessor.b("", mid));
+                m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
                 scriptTask.RunAsync();
-                m_trace.c(0, ServerCatalogAccessor.b("", mid));
+                m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
 
                 waitHandle.WaitOne(); // signalled by the completion listener
-                m_trace.c(0, ServerCatalogAccessor.b("", mid));
+                m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
 
                 A_5 = (int)scriptListener.GetCompletionCode();
                 A_6 = scriptListener.GetOutputMessages();
@@ -319,7 +319,7 @@ namespace IBM.Data.Tools.db2vc2cs
             TaskServerDataAccess dataAccess;
             Int32 mid = 6;
 
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 80);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 80);
 
             A_5 = "";
             try
@@ -365,7 +365,7 @@ namespace IBM.Data.Tools.db2vc2cs
         {
             Int32 mid = 9;
 
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 110);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 110);
 
             try
             {
@@ -410,7 +410,7 @@ namespace IBM.Data.Tools.db2vc2cs
         {
             Int32 mid = 6;
 
-            m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 120);
+            m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 120);
 
             if (legacyListener != null)
             {
@@ -442,7 +442,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 Int32 mid = 0;
 
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 130);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 130);
                 m_trace.a(130, 0);
             }
 
@@ -467,7 +467,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 System.Collections.Generic.List<string> connList;
 
                 Int32 mid = 12;
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 150);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 150);
 
                 A_1 = "";
 
@@ -517,7 +517,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 Int32 mid = 15;
 
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 170);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 170);
 
                 taskDone = false;
                 TaskCompletionCode = 0;
@@ -536,7 +536,7 @@ namespace IBM.Data.Tools.db2vc2cs
 	        public void setTaskExecutionListener(ITaskExecutionListener A_0)
             {
                 Int32 mid = 14;
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 180);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 180);
                 
                 lock (this)
                 {
@@ -554,7 +554,7 @@ namespace IBM.Data.Tools.db2vc2cs
             public void SetGuid(string A_0)
             {
                 Int32 mid = 17;
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 200);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 200);
 
                 lock (this)
                 {
@@ -574,7 +574,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 bool bDone = false;
                 Int32 mid = 10;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 210);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 210);
                 
                 lock (this)
                 {
@@ -594,7 +594,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 int completionCode;
                 Int32 mid = 6;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 220);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 220);
 
                 completionCode = 0;
                 lock (this)
@@ -615,7 +615,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 string taskMessageCopy;
                 Int32 mid = 13;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 230);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 230);
 
                 taskMessageCopy = null;
                 lock (this)
@@ -638,7 +638,7 @@ namespace IBM.Data.Tools.db2vc2cs
             {
                 Int32 mid = 17;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 240);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 240);
 
                 m_trace.a(240, 1);
 
@@ -650,7 +650,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 ITaskExecutionListener taskExecCopy =null;
                 Int32 mid = 17;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 250);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 250);
                 
 
                 if (A_1 != null && A_1.a != null && A_1.a.Length > 0)
@@ -668,7 +668,7 @@ namespace IBM.Data.Tools.db2vc2cs
                         }
                         else
                         {
-                            taskMessage += ServerCatalogAccessor.b("", mid);
+                            taskMessage += ServerCatalogAccessor.DecodeString("", mid);
                             taskMessage += A_1.a;
                         }
                         taskExecCopy = taskListener;
@@ -687,7 +687,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 }
                 else
                 {
-                    m_trace.c(252, ServerCatalogAccessor.b("", mid));
+                    m_trace.c(252, ServerCatalogAccessor.DecodeString("", mid));
                 }
                 m_trace.a(253, 0);
                 return true;
@@ -698,7 +698,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 bool result = false;
                 ITaskExecutionListener taskExecCopy;
                 Int32 mid = 11;
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 260);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 260);
 
                 try
                 {
@@ -755,7 +755,7 @@ namespace IBM.Data.Tools.db2vc2cs
             public taskHelperExec()
             {
                 Int32 mid = 9;
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 170);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 170);
 
 
                 m_trace.a(170, 0);
@@ -770,7 +770,7 @@ namespace IBM.Data.Tools.db2vc2cs
             {
                 Int32 mid = 14;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 180);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 180);
 
                 lock (this)
                 {
@@ -790,7 +790,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 Int32 mid = 11;
 
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 200);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 200);
 
                 lock (this)
                 {
@@ -810,7 +810,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
                 Int32 mid = 18;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 210);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 210);
 
                 lock (this)
                 {
@@ -830,7 +830,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 TaskCompletionCode completionCodeCopy;
                 Int32 mid = 18;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 220);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 220);
 
                 completionCodeCopy = default(TaskCompletionCode);
                 lock (this)
@@ -851,7 +851,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 string taskMessageCopy;
                 Int32 mid = 5;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 230);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 230);
 
                 taskMessageCopy = null;
                 lock (this)
@@ -873,7 +873,7 @@ namespace IBM.Data.Tools.db2vc2cs
             {
                 Int32 mid = 8;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 240);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 240);
                 m_trace.a(240, 0);
 
                 return true;
@@ -887,7 +887,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 ITaskExecutionListener taskExecCopy = null;
                 Int32 mid = 16;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 0);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 0);
 
                 if (e != null && e.Message != null && e.Message.Length > 0)
                 {
@@ -904,7 +904,7 @@ namespace IBM.Data.Tools.db2vc2cs
                         }
                         else
                         {
-                            taskMessage += ServerCatalogAccessor.b("", mid);
+                            taskMessage += ServerCatalogAccessor.DecodeString("", mid);
                             taskMessage += e.Message;
                         }
                         taskExecCopy = taskExec;
@@ -921,7 +921,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 }
                 else
                 {
-                    m_trace.c(0, ServerCatalogAccessor.b("", mid));
+                    m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
                 }
 
                 m_trace.a(0, 0);
@@ -940,7 +940,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 ITaskExecutionListener taskExecCopy;
                 Int32 mid = 8;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 260);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 260);
 
                 try
                 {
@@ -988,7 +988,7 @@ namespace IBM.Data.Tools.db2vc2cs
             public ExecCompletionListener(EventWaitHandle waitHandle)
             {
                 Int32 mid = 10;
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 0);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 0);
                 m_waitHandle = waitHandle; // explicit IWaitHandle given to us by caller
 
                 m_trace.a(0, 0);
@@ -999,14 +999,14 @@ namespace IBM.Data.Tools.db2vc2cs
                 Int32 mid = 10;
 
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 0);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 0);
                 if (strSomeMessage != null && strSomeMessage.Length > 0)
                 {
                     m_trace.c(0, strSomeMessage);
                 }
                 else
                 {
-                    m_trace.c(0, ServerCatalogAccessor.b("", mid));
+                    m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
                 }
 
                 m_trace.a(0, 0);
@@ -1016,10 +1016,10 @@ namespace IBM.Data.Tools.db2vc2cs
             public void taskCompleted(string sTaskGuid, Int32 sCompletionCode)
             {
                 Int32 mid = 4;
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 0);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 0);
                 if (m_waitHandle != null)
                 {
-                    m_trace.c(0, ServerCatalogAccessor.b("", mid));
+                    m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
                     lock (this)
                     {
                         m_return = sCompletionCode;
@@ -1028,7 +1028,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 }
                 else
                 {
-                    m_trace.c(0, ServerCatalogAccessor.b("", mid));
+                    m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
                 }
                 m_trace.a(0, 0);
             }
@@ -1038,7 +1038,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 int m_rc;
                 Int32 mid = 0;
 
-                m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 0);
+                m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 0);
 
                 m_rc = 0;
                 lock (this)
@@ -1055,7 +1055,7 @@ namespace IBM.Data.Tools.db2vc2cs
         private class _VSMasterConnectionExtention
         {
             static trace m_trace = new trace();
-            static String classname = ServerCatalogAccessor.b("", 15);
+            static String classname = ServerCatalogAccessor.DecodeString("", 15);
 
             /// <summary>
             /// Resolves the given connection name through the Visual Studio data connection services.
@@ -1070,7 +1070,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
                  int mid = 1;
 
-                 m_trace.a(ServerCatalogAccessor.b("", mid), loglevel, 1, classname, 0);
+                 m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 0);
 
 
                  cmgr = (Microsoft.VisualStudio.Data.DataExplorerConnectionManager)VSServiceProvider.GetService(typeof(Microsoft.VisualStudio.Data.DataExplorerConnectionManager).GUID);
