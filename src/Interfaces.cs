@@ -133,15 +133,15 @@ namespace IBM.Data.Tools.db2vc2cs
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface ITaskHelper3
     {
-        bool GetCompletionCode(out int A_0);
-        bool GetOutputMessages(out String A_0);
-        bool setTaskExecutionListener([MarshalAs(UnmanagedType.Interface), In] ITaskExecutionListener A_0);
+        bool GetCompletionCode(out int completionCode);
+        bool GetOutputMessages(out String messages);
+        bool setTaskExecutionListener([MarshalAs(UnmanagedType.Interface), In] ITaskExecutionListener listener);
         [return: MarshalAs(UnmanagedType.Interface)]
         ITaskExecutionListener getTaskExecutionListener();
-        bool GetConnXML(string A_0, out string A_1);
-        bool ExecuteTask(string A_0, string A_1, string A_2, string A_3, string A_4, out int A_5, out string A_6);
-        bool ExecuteTaskAsync(string A_0, string A_1, string A_2, string A_3, string A_4, out string A_5);
-        bool InstallCLRAssembly(string A_0, string A_1, string A_2, string A_3, out string A_4, out string A_5, out int A_6, out string A_7);
+        bool GetConnXML(string connectionName, out string connectionInfo);
+        bool ExecuteTask(string connectionName, string script, string terminator, string A_3, string title, out int completionCode, out string messages);
+        bool ExecuteTaskAsync(string connectionName, string script, string terminator, string A_3, string title, out string taskGuid);
+        bool InstallCLRAssembly(string connectionName, string assemblyFile, string subFolder, string A_3, out string installedPath, out string messages, out int completionCode, out string errorText);
         bool HasTaskCompleted();
     }
 

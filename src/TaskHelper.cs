@@ -82,7 +82,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
 /// </summary>
 
-/// <param name="A_0">Completion code out parameter</param>
+/// <param name="completionCode">Completion code out parameter</param>
 
 /// <returns>
 
@@ -95,14 +95,14 @@ namespace IBM.Data.Tools.db2vc2cs
 /// </returns>
 
         // get completion code
-        public bool GetCompletionCode(out int A_0)
+        public bool GetCompletionCode(out int completionCode)
         {
             
 
             Int32 mid = 1;
             m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 20);
 
-            A_0 = legacyListener != null ? legacyListener.GetCompletionCode() : 0;
+            completionCode = legacyListener != null ? legacyListener.GetCompletionCode() : 0;
 
             m_trace.a(20, 0);
             return true; 
@@ -118,7 +118,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
 /// </summary>
 
-/// <param name="A_0">Message strings out parameter</param>
+/// <param name="messages">Message strings out parameter</param>
 
 /// <returns>
 
@@ -132,13 +132,13 @@ namespace IBM.Data.Tools.db2vc2cs
 
         // get output messages
 
-        public bool GetOutputMessages(out String A_0)
+        public bool GetOutputMessages(out String messages)
         {
             Int32 mid = 7;
 
             m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 30);
 
-            A_0 = legacyListener != null ? legacyListener.GetOutputMessages() : "";
+            messages = legacyListener != null ? legacyListener.GetOutputMessages() : "";
 
             m_trace.a(30, 0);
             return true;
@@ -154,7 +154,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
 /// </summary>
 
-/// <param name="A_0">The ITaskExecutionListener interface pointer.</param>
+/// <param name="listener">The ITaskExecutionListener interface pointer.</param>
 
 /// <returns>
 
@@ -166,13 +166,13 @@ namespace IBM.Data.Tools.db2vc2cs
 
 /// </returns>
 
-        public bool setTaskExecutionListener([MarshalAs(UnmanagedType.Interface), In]ITaskExecutionListener A_0)
+        public bool setTaskExecutionListener([MarshalAs(UnmanagedType.Interface), In]ITaskExecutionListener listener)
         {
             Int32 mid = 1;
 
             m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 40);
 
-            taskExt = A_0;
+            taskExt = listener;
 
             m_trace.a(40, 0);
 
@@ -224,9 +224,9 @@ namespace IBM.Data.Tools.db2vc2cs
 
 /// </summary>
 
-/// <param name="A_0">The name of the connection for which the connection information is required.</param>
+/// <param name="connectionName">The name of the connection for which the connection information is required.</param>
 
-/// <param name="A_1">Out parameter containing connection information as a string.</param>
+/// <param name="connectionInfo">Out parameter containing connection information as a string.</param>
 
 /// <returns>
 
@@ -238,16 +238,16 @@ namespace IBM.Data.Tools.db2vc2cs
 
 /// </returns>
 
-        public bool GetConnXML(string A_0, out string A_1)
+        public bool GetConnXML(string connectionName, out string connectionInfo)
         {
             ConnectionServerDataAccess dataAccess;
             Int32 mid = 18;
 
             m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 70);
 
-            A_1 = "";
+            connectionInfo = "";
             dataAccess = new ConnectionServerDataAccess();
-            dataAccess.getConnection(A_0, out A_1);
+            dataAccess.getConnection(connectionName, out connectionInfo);
 
             m_trace.a(70, 0);
             return true;
@@ -256,7 +256,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <summary>
         /// Runs a script on the given connection and waits until it has completed.
         /// </summary>
-        public bool ExecuteTask(string A_0, string A_1, string A_2, string A_3, string A_4, out int A_5, out string A_6)
+        public bool ExecuteTask(string connectionName, string script, string terminator, string A_3, string title, out int completionCode, out string messages)
         {
             TaskServerDataAccess dataAccess;
             EventWaitHandle waitHandle;
@@ -264,12 +264,12 @@ namespace IBM.Data.Tools.db2vc2cs
             Int32 mid = 11;
 
             m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 0);
-            m_trace.c(0, A_1);
+            m_trace.c(0, script);
 
             try
             {
-                A_5 = 0;
-                A_6 = "";
+                completionCode = 0;
+                messages = "";
 
                 dataAccess = new TaskServerDataAccess();
                 waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
@@ -279,14 +279,14 @@ namespace IBM.Data.Tools.db2vc2cs
                 scriptListener.setTaskExecutionListener(completionListener);
 
                 m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
-                scriptTask = dataAccess.createTaskExecuteScript(A_1, A_2, scriptListener, VSServiceProvider.TaskManagerInst, A_0, A_3);
+                scriptTask = dataAccess.createTaskExecuteScript(script, terminator, scriptListener, VSServiceProvider.TaskManagerInst, connectionName, A_3);
 
                 if (scriptTask == null)
                 {
                     throw new f();
                 }
 
-                scriptTask.SetTaskTitle(A_4);
+                scriptTask.SetTaskTitle(title);
                 m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
                 scriptTask.RunAsync();
                 m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
@@ -294,8 +294,8 @@ namespace IBM.Data.Tools.db2vc2cs
                 waitHandle.WaitOne(); // signalled by the completion listener
                 m_trace.c(0, ServerCatalogAccessor.DecodeString("", mid));
 
-                A_5 = (int)scriptListener.GetCompletionCode();
-                A_6 = scriptListener.GetOutputMessages();
+                completionCode = (int)scriptListener.GetCompletionCode();
+                messages = scriptListener.GetOutputMessages();
                 waitHandle.Close();
             }
             catch (Exception e)
@@ -314,23 +314,23 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <summary>
         /// Starts a script on the given connection and returns the guid of the started task.
         /// </summary>
-        public bool ExecuteTaskAsync(string A_0, string A_1, string A_2, string A_3, string A_4, out string A_5)
+        public bool ExecuteTaskAsync(string connectionName, string script, string terminator, string A_3, string title, out string taskGuid)
         {
             TaskServerDataAccess dataAccess;
             Int32 mid = 6;
 
             m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 80);
 
-            A_5 = "";
+            taskGuid = "";
             try
             {
                 dataAccess = new TaskServerDataAccess();
                 scriptListener = new taskHelperExec();
                 scriptListener.setTaskExecutionListener(taskExt);
 
-                _VSMasterConnectionExtention.getDatabaseConnection(ref A_0);
+                _VSMasterConnectionExtention.getDatabaseConnection(ref connectionName);
 
-                scriptTask = dataAccess.createTaskExecuteScript(A_1, A_2, scriptListener, VSServiceProvider.TaskManagerInst, A_0, A_3);
+                scriptTask = dataAccess.createTaskExecuteScript(script, terminator, scriptListener, VSServiceProvider.TaskManagerInst, connectionName, A_3);
 
                 if (scriptTask == null)
                 {
@@ -342,9 +342,9 @@ namespace IBM.Data.Tools.db2vc2cs
                     scriptTask.VsConnInst.DbConnectionInst.Open();
                 }
 
-                scriptTask.SetTaskTitle(A_4);
-                A_5 = scriptTask.GetGuid();
-                Guid = A_5;
+                scriptTask.SetTaskTitle(title);
+                taskGuid = scriptTask.GetGuid();
+                Guid = taskGuid;
                 scriptListener.SetGuid(Guid);
                 scriptTask.RunAsync();
             }
@@ -361,7 +361,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// <summary>
         /// Installs a CLR assembly on the database server of the given connection.
         /// </summary>
-        public bool InstallCLRAssembly(string A_0, string A_1, string A_2, string A_3, out string A_4, out string A_5, out int A_6, out string A_7)
+        public bool InstallCLRAssembly(string connectionName, string assemblyFile, string subFolder, string A_3, out string installedPath, out string messages, out int completionCode, out string errorText)
         {
             Int32 mid = 9;
 
@@ -369,18 +369,18 @@ namespace IBM.Data.Tools.db2vc2cs
 
             try
             {
-                A_4 = "";
-                A_5 = "";
-                A_6 = 0;
-                A_7 = "";
+                installedPath = "";
+                messages = "";
+                completionCode = 0;
+                errorText = "";
 
                 taskManager = db2vtask.c.a();
                 taskFactory = new db2vdbtk.f();
                 legacyListener = new taskExec();
 
-                _VSMasterConnectionExtention.getDatabaseConnection(ref A_0);
+                _VSMasterConnectionExtention.getDatabaseConnection(ref connectionName);
 
-                installTask = taskFactory.a(A_0, A_1, A_2, A_3, legacyListener, taskManager);
+                installTask = taskFactory.a(connectionName, assemblyFile, subFolder, A_3, legacyListener, taskManager);
 
                 if (installTask == null)
                 {
@@ -388,10 +388,10 @@ namespace IBM.Data.Tools.db2vc2cs
                 }
 
                 ((db2vtask.l)installTask).a();
-                A_4 = installTask.d;
-                A_5 = installTask.e;
-                A_6 = installTask.a;
-                A_7 = installTask.f;
+                installedPath = installTask.d;
+                messages = installTask.e;
+                completionCode = installTask.a;
+                errorText = installTask.f;
             }
             catch (Exception e)
             {
@@ -457,11 +457,11 @@ namespace IBM.Data.Tools.db2vc2cs
 
 /// </summary>
 
-/// <param name="A_0">The name of the connection for which the connection information is required.</param>
+/// <param name="connectionName">The name of the connection for which the connection information is required.</param>
 
-/// <param name="A_1">Out parameter containing connection information as a string.</param>
+/// <param name="connectionInfo">Out parameter containing connection information as a string.</param>
 
-	        public void getConnection(String A_0, out string A_1)
+	        public void getConnection(String connectionName, out string connectionInfo)
             {
                 Model cmgr;
                 System.Collections.Generic.List<string> connList;
@@ -469,7 +469,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 Int32 mid = 12;
                 m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 150);
 
-                A_1 = "";
+                connectionInfo = "";
 
 
                 cmgr = Model.createMaster();
@@ -479,13 +479,13 @@ namespace IBM.Data.Tools.db2vc2cs
                 String connName = connList.Find(
                     delegate(String testString)
                     {
-                        return A_0.Equals(testString, StringComparison.CurrentCultureIgnoreCase);
+                        return connectionName.Equals(testString, StringComparison.CurrentCultureIgnoreCase);
                     }
                 );
 
                 if (connName != null)
                 {
-                    A_1 = cmgr.GetConnectionInfoString(connName);
+                    connectionInfo = cmgr.GetConnectionInfoString(connName);
                 }
                 m_trace.a(150, 0);
 
@@ -532,15 +532,15 @@ namespace IBM.Data.Tools.db2vc2cs
             /// <summary>
             /// This method saves away the ITaskExecutionListener pointer within the object.
             /// </summary>
-            /// <param name="A_0"></param>
-	        public void setTaskExecutionListener(ITaskExecutionListener A_0)
+            /// <param name="listener"></param>
+	        public void setTaskExecutionListener(ITaskExecutionListener listener)
             {
                 Int32 mid = 14;
                 m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 180);
                 
                 lock (this)
                 {
-                    taskListener = A_0;
+                    taskListener = listener;
                 }
 
                 m_trace.a(180, 0);
@@ -550,15 +550,15 @@ namespace IBM.Data.Tools.db2vc2cs
             /// <summary>
             /// This method saves away the guid pointer within the object.
             /// </summary>
-            /// <param name="A_0"></param>
-            public void SetGuid(string A_0)
+            /// <param name="guid"></param>
+            public void SetGuid(string guid)
             {
                 Int32 mid = 17;
                 m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 200);
 
                 lock (this)
                 {
-                    Guid = A_0;
+                    Guid = guid;
                 }
 
                 m_trace.a(200, 0);
@@ -630,11 +630,11 @@ namespace IBM.Data.Tools.db2vc2cs
             /// <summary>
             /// virtual overrides of the IBM.Data.Tools.db2vtask results listeners
             /// </summary>
-            /// <param name="A_0"></param>
-            /// <param name="A_1"></param>
+            /// <param name="sender"></param>
+            /// <param name="args"></param>
             /// <returns></returns>
 
-            public override bool a(object A_0, db2vtask.j A_1)
+            public override bool a(object sender, db2vtask.j args)
             {
                 Int32 mid = 17;
 
@@ -645,7 +645,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 return true;
             }
 
-            public override bool a(object A_0, db2vtask.b A_1)
+            public override bool a(object sender, db2vtask.b args)
             {
                 ITaskExecutionListener taskExecCopy =null;
                 Int32 mid = 17;
@@ -653,9 +653,9 @@ namespace IBM.Data.Tools.db2vc2cs
                 m_trace.a(ServerCatalogAccessor.DecodeString("", mid), loglevel, 1, classname, 250);
                 
 
-                if (A_1 != null && A_1.a != null && A_1.a.Length > 0)
+                if (args != null && args.a != null && args.a.Length > 0)
                 {
-                    m_trace.c(215, A_1.a);
+                    m_trace.c(215, args.a);
                     taskExecCopy = null;
 
                     // gather messages
@@ -664,12 +664,12 @@ namespace IBM.Data.Tools.db2vc2cs
                     {
                         if (taskMessage.Length == 0)
                         {
-                            taskMessage = A_1.a;
+                            taskMessage = args.a;
                         }
                         else
                         {
                             taskMessage += ServerCatalogAccessor.DecodeString("", mid);
-                            taskMessage += A_1.a;
+                            taskMessage += args.a;
                         }
                         taskExecCopy = taskListener;
 
@@ -677,11 +677,11 @@ namespace IBM.Data.Tools.db2vc2cs
 
                     if (taskExecCopy != null)
                     {
-                        db2vtask.l doneTask = (db2vtask.l)A_0;
+                        db2vtask.l doneTask = (db2vtask.l)sender;
 
                         String Guid = doneTask.i();
 
-                        taskExecCopy.taskMessageAdded(Guid, A_1.a);
+                        taskExecCopy.taskMessageAdded(Guid, args.a);
 
                     }
                 }
@@ -693,7 +693,7 @@ namespace IBM.Data.Tools.db2vc2cs
                 return true;
             }
 
-            public override bool a(object A_0, db2vtask.f A_1)
+            public override bool a(object sender, db2vtask.f args)
             {
                 bool result = false;
                 ITaskExecutionListener taskExecCopy;
@@ -705,16 +705,16 @@ namespace IBM.Data.Tools.db2vc2cs
                     taskExecCopy = null;
                     lock (this)
                     {
-                        TaskCompletionCode = A_1.a;
+                        TaskCompletionCode = args.a;
                         taskDone = true;
                         taskExecCopy = taskListener;
                     }
 
                     if (taskExecCopy != null)
                     {
-                        db2vtask.l doneTask = (db2vtask.l)A_0;
+                        db2vtask.l doneTask = (db2vtask.l)sender;
                         String Guid = doneTask.i();
-                        taskExecCopy.taskCompleted(Guid, A_1.a);
+                        taskExecCopy.taskCompleted(Guid, args.a);
                     }
                     m_trace.a(260, 0);
                     result = true;
@@ -765,8 +765,8 @@ namespace IBM.Data.Tools.db2vc2cs
             /// <summary>
             /// This method saves away the ITaskExecutionListener pointer within the object.
             /// </summary>
-            /// <param name="A_0"></param>
-            public void setTaskExecutionListener(ITaskExecutionListener A_0)
+            /// <param name="listener"></param>
+            public void setTaskExecutionListener(ITaskExecutionListener listener)
             {
                 Int32 mid = 14;
 
@@ -774,7 +774,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
                 lock (this)
                 {
-                    taskExec = A_0;
+                    taskExec = listener;
                 }
 
                 m_trace.a(180, 0);
@@ -784,8 +784,8 @@ namespace IBM.Data.Tools.db2vc2cs
             /// <summary>
             /// This method saves away the guid pointer within the object.
             /// </summary>
-            /// <param name="A_0"></param>
-            public void SetGuid(string A_0)
+            /// <param name="guid"></param>
+            public void SetGuid(string guid)
             {
                 Int32 mid = 11;
 
@@ -794,7 +794,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
                 lock (this)
                 {
-                    Guid = A_0;
+                    Guid = guid;
                 }
                 m_trace.a(200, 0);
                 return;
@@ -866,10 +866,10 @@ namespace IBM.Data.Tools.db2vc2cs
             /// <summary>
             /// overrides of the TaskRequestorBase results listeners
             /// </summary>
-            /// <param name="A_0"></param>
-            /// <param name="A_1"></param>
+            /// <param name="sender"></param>
+            /// <param name="args"></param>
             /// <returns></returns>
-            public override bool a(object A_0, ResultsetEventArgs A_1)
+            public override bool a(object sender, ResultsetEventArgs args)
             {
                 Int32 mid = 8;
 
@@ -933,7 +933,7 @@ namespace IBM.Data.Tools.db2vc2cs
             //
             // Event handler for Completion events. This is where you put your code to indicate to the UI that the task has finished.
             //
-            public override bool a(object sender, TaskCompletedEventArgs A_1)
+            public override bool a(object sender, TaskCompletedEventArgs args)
             {
 
                 bool result = false;
@@ -947,7 +947,7 @@ namespace IBM.Data.Tools.db2vc2cs
                     taskExecCopy = null;
                     lock (this)
                     {
-                        completionCode = A_1.CompletionCode;
+                        completionCode = args.CompletionCode;
                         taskDone = true;
 
                         taskExecCopy = taskExec;
@@ -958,7 +958,7 @@ namespace IBM.Data.Tools.db2vc2cs
                         IBM.Data.Tools.Task.Common.Task doneTask = (IBM.Data.Tools.Task.Common.Task)sender;
                         string Guid = doneTask.GetGuid();
 
-                        taskExecCopy.taskCompleted(Guid, (int)A_1.CompletionCode);
+                        taskExecCopy.taskCompleted(Guid, (int)args.CompletionCode);
                     }
 
                     m_trace.a(260, 1);
