@@ -13,7 +13,7 @@ namespace IBM.Data.Tools.db2vc2cs
         /// Raised when no task could be made for the connection.
         /// </summary>
         [ComVisible(false)]
-        public class f : Exception
+        public class TaskNotCreatedException : Exception
         {
         }
 

@@ -283,7 +283,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
                 if (scriptTask == null)
                 {
-                    throw new f();
+                    throw new TaskNotCreatedException();
                 }
 
                 scriptTask.SetTaskTitle(title);
@@ -334,7 +334,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
                 if (scriptTask == null)
                 {
-                    throw new f();
+                    throw new TaskNotCreatedException();
                 }
 
                 if (scriptTask.VsConnInst.DbConnectionInst.State == ConnectionState.Closed)
@@ -384,7 +384,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
                 if (installTask == null)
                 {
-                    throw new f();
+                    throw new TaskNotCreatedException();
                 }
 
                 ((db2vtask.l)installTask).a();

@@ -50,7 +50,7 @@ public class TaskHelperTests : ITaskExecutionListener
         Assert.Equal(1, code);
         Assert.Contains("syntax error", messages);
         Assert.Empty(TestEnv.Query("select a from e"));
-        Assert.Throws<TaskHelper.f>(() => helper.ExecuteTask("NONE", "select 1", "", "", "title", out code, out messages));
+        Assert.Throws<TaskHelper.TaskNotCreatedException>(() => helper.ExecuteTask("NONE", "select 1", "", "", "title", out code, out messages));
     }
 
     [Fact]
@@ -97,6 +97,6 @@ public class TaskHelperTests : ITaskExecutionListener
         Assert.Contains("missing.dll", error);
         helper.GetCompletionCode(out code);
         Assert.Equal(1, code);
-        Assert.Throws<TaskHelper.f>(() => helper.InstallCLRAssembly("NONE", file, "", "", out path, out messages, out code, out error));
+        Assert.Throws<TaskHelper.TaskNotCreatedException>(() => helper.InstallCLRAssembly("NONE", file, "", "", out path, out messages, out code, out error));
     }
 }
