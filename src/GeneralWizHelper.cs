@@ -21,9 +21,8 @@ namespace IBM.Data.Tools.db2vc2cs
 		public GeneralWizHelper()
 		{
 			db2vutlx.FunctionTracer tmPerf_;
-			int ddl___ = 4;
 			tmPerf_ = new db2vutlx.FunctionTracer(
-				ServerCatalogAccessor.DecodeString(string.Empty, ddl___), 
+				ServerCatalogAccessor.DecodeString(string.Empty, 4), 
 				COMPID_PROP, 
 				1, 
 				COMPID, 
@@ -36,10 +35,9 @@ namespace IBM.Data.Tools.db2vc2cs
 			db2vutlx.FunctionTracer tmPerf_;
 			CreateTableWizard wizard;
 			DialogResult result;
-			int ddl___ = 4;
 
 			tmPerf_ = new db2vutlx.FunctionTracer(
-				ServerCatalogAccessor.DecodeString(string.Empty, ddl___), 
+				ServerCatalogAccessor.DecodeString(string.Empty, 4), 
 				COMPID_PROP, 
 				1, 
 				COMPID, 
@@ -67,10 +65,9 @@ namespace IBM.Data.Tools.db2vc2cs
 			db2vutlx.FunctionTracer tmPerf_;
 			CreateViewWizard wizard;
 			DialogResult result;
-			int ddl___ = 6;
 
 			tmPerf_ = new db2vutlx.FunctionTracer(
-				ServerCatalogAccessor.DecodeString(string.Empty, ddl___), 
+				ServerCatalogAccessor.DecodeString(string.Empty, 6), 
 				COMPID_PROP, 
 				1, 
 				COMPID, 
@@ -98,10 +95,9 @@ namespace IBM.Data.Tools.db2vc2cs
 			db2vutlx.FunctionTracer tmPerf_;
 			CreateTriggerWizard wizard;
 			DialogResult result;
-			int ddl___ = 10;
 
 			tmPerf_ = new db2vutlx.FunctionTracer(
-				ServerCatalogAccessor.DecodeString(string.Empty, ddl___), 
+				ServerCatalogAccessor.DecodeString(string.Empty, 10), 
 				COMPID_PROP, 
 				1, 
 				COMPID, 
@@ -129,10 +125,9 @@ namespace IBM.Data.Tools.db2vc2cs
 			db2vutlx.FunctionTracer tmPerf_;
 			CreateIndexWizard wizard;
 			DialogResult result;
-			int ddl___ = 9;
 
 			tmPerf_ = new db2vutlx.FunctionTracer(
-				ServerCatalogAccessor.DecodeString(string.Empty, ddl___), 
+				ServerCatalogAccessor.DecodeString(string.Empty, 9), 
 				COMPID_PROP, 
 				1, 
 				COMPID, 
@@ -157,8 +152,7 @@ namespace IBM.Data.Tools.db2vc2cs
 
 		static GeneralWizHelper()
 		{
-			int ddl___ = 3;
-			COMPID = ServerCatalogAccessor.DecodeString(string.Empty, ddl___);
+			COMPID = ServerCatalogAccessor.DecodeString(string.Empty, 3);
 			COMPID_PROP = db2vutlx.PerfTracer.Component.Tools;
 		}
 
