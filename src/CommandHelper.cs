@@ -78,8 +78,7 @@ namespace IBM.Data.Tools.db2vc2cs
             catch (Exception e1)
             {
                 s_launchTrace.a(0, e1.ToString() + ServerCatalogAccessor.DecodeString("Space", 13) + e1.StackTrace, 0);
-                System.Exception e2 = e1;
-                throw e2;
+                throw e1;
             }
             finally
             {
