@@ -565,8 +565,7 @@ namespace IBM.Data.Tools.db2vc2cs
         public void ConvertConnectionXML(String oldIdentifier, String newIdentifier, String connectionString, out String connString)
         {
             s_convertConnectionTrace.a(ServerCatalogAccessor.DecodeString("ClassName", 13), s_traceLevel, 1, s_traceComponent, 180);
-            String s = connectionString.Replace(oldIdentifier, newIdentifier);
-            connString = s;
+            connString = connectionString.Replace(oldIdentifier, newIdentifier);
             s_convertConnectionTrace.a(180, 0);
         }
 
